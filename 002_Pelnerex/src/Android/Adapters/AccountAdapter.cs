@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Support.V4.Content;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
+using Pelnerex.Models;
+
+namespace Pelnerex.Adapters
+{
+    public class AccountAdapter : RecyclerView.Adapter
+    {
+        private Context context;
+        protected List<DashboardItem> items;
+        private LayoutInflater inflater;
+
+        public event EventHandler<int> ItemClick;
+
+        public AccountAdapter(Context context)
+        {
+            int opacity = 85;
+            int red = Color.GetRedComponent(ContextCompat.GetColor(context, Resource.Color.black));
+            int green = Color.GetGreenComponent(ContextCompat.GetColor(context, Resource.Color.black));
+            int blue = Color.GetBlueComponent(ContextCompat.GetColor(context, Resource.Color.black));
+            this.context = context;
+            inflater = LayoutInflater.From(context);
+            items = new List<DashboardItem>();
+
+            items.Add(new DashboardItem()
+            {
+                Title = I18NPortable.I18N.Current["MyAccount.Benefit"],
+                DrawableId = Resource.Raw.icomoon_benefit,
+                Color = Color.Argb(opacity, red, green, blue),
+                IsCounterVisible = false
+            });
+            items.Add(new DashboardItem()
+            {
+                Title = I18NPortable.I18N.Current["MyAccount.MyCard"],
+                DrawableId = Resource.Raw.icomoon_identite,
+                Color = Color.Argb(opacity, red, green, blue),
+                IsCounterVisible = false
+            });
+        }
+
+        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        {
+            return new ViewHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.dashboard_item, parent, false), OnClick);
+        }
+
+        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
+        {
+            var viewHolder = holder as ViewHolder;
+            DashboardItem item = items[position];
+
+            viewHolder.Square.SetBackgroundColor(item.Color);
+            viewHolder.Icon.SetSvg(context, item.DrawableId, context.Resources.GetString(Resource.String.black), null, true);
+
+            viewHolder.Title.Text = item.Title;
+            if (item.IsCounterVisible)
+            {
+                viewHolder.Count.Text = item.Count;
+            }
+            else {
+                viewHolder.Count.Visibility = ViewStates.Gone;
+            }
+        }
+
+        public override int ItemCount
+        {
+            get
+            {
+                if (items == null)
+                {
+                    return 0;
+                }
+                return items.Count;
+            }
+        }
+
+        public void OnClick(int position)
+        {
+            if (ItemClick != null)
+            {
+                ItemClick(this, position);
+            }
+        }
+
+        class ViewHolder : RecyclerView.ViewHolder
+        {
+            public ImageView Square { get; set; }
+            public XamSvg.SvgImageView Icon { get; set; }
+            public TextView Title { get; set; }
+            public TextView Count { get; set; }
+
+            public ViewHolder(View view, Action<int> listener) : base(view)
+            {
+                Square = view.FindViewById<ImageView>(Resource.Id.square);
+                Icon = view.FindViewById<XamSvg.SvgImageView>(Resource.Id.icon);
+                Title = view.FindViewById<TextView>(Resource.Id.title);
+                Count = view.FindViewById<TextView>(Resource.Id.count);
+
+                view.Click += (sender, e) => listener(AdapterPosition);
+            }
+        }
+    }
+}
