@@ -1,0 +1,6 @@
+namespace AppsCydeLia.Models
+{
+    public class UniversCydeLiaInfo
+    {
+    }
+}
