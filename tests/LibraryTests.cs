@@ -90,7 +90,7 @@ namespace Tests
             Assert.Equal("San Vincenzo", a.societeAisRM.geolocalisation.ville);
             Assert.Equal(2, a.societeAisRM.media.Count(m => m.type == (int)TypeMedia.Photo));
             var s = f.Db.GetSocieteAvecListeArticles(2, null, sort: SortFlags.ArticleTypeEtRangPuisDateDebutDesc, includeMedias: true);
-            Assert.Equal(new[] { 203, 201, 202 }, s.lstArticlesAisRM.Select(x => x.articleCydelia.articleCydelia_cle));
+            Assert.Equal(new[] { 203, 204, 201, 202 }, s.lstArticlesAisRM.Select(x => x.articleCydelia.articleCydelia_cle));
         }
 
         [Fact]
