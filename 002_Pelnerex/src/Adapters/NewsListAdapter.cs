@@ -15,7 +15,6 @@ using Android.Support.V7.Widget;
 using Pelnerex.Models;
 using XamSvg;
 using Com.Bumptech.Glide;
-using AppsCydeLia.Helpers;
 
 namespace Pelnerex.Adapters
 {

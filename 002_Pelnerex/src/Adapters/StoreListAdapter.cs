@@ -16,8 +16,6 @@ using Pelnerex.Models;
 using XamSvg;
 using Android.Content.Res;
 using Com.Bumptech.Glide;
-using AppsCydeLia.Helpers;
-using Java.Net;
 
 namespace Pelnerex.Adapters
 {

@@ -21,7 +21,6 @@ using Android.OS;
 using AppsCydeLia.Models;
 using AppsCydeLia.Db;
 using Android.Support.V4.View;
-using XamSvg.Droid;
 using AppsCydeLia.ModelsExternes;
 using I18NPortable;
 

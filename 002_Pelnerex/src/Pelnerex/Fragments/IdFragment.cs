@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AppsCydeLia.Db;
-using AppsCydeLia.HelperClasses;
 using AppsCydeLia.ModelsWebservices;
 using I18NPortable;
 using System.Collections.Generic;

@@ -16,7 +16,6 @@ using AppsCydeLia.ModelsExternes;
 using Pelnerex.Activities;
 using Pelnerex.Adapters;
 using Pelnerex.Models;
-using AppsCydeLia.Composants;
 using I18NPortable;
 using System.Runtime.Serialization.Json;
 using Android.Content;

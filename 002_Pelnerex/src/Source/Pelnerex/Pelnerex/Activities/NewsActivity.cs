@@ -106,9 +106,9 @@ namespace Pelnerex.Activities
             db.Statistiques_IncNbLectures(articleCydeliaRMobile.articleCydeliaStats);
 
             ArticleCydelia article = articleCydeliaRMobile.articleCydelia;
-            CategorieCydelia categorie = articleCydeliaRMobile.categorieCydeLia;
+            CategorieCydeLia categorie = articleCydeliaRMobile.categorieCydeLia;
             List<Media> medias = articleCydeliaRMobile.media;
-            UniversCydelia univers = articleCydeliaRMobile.universCydeLia;
+            UniversCydeLia univers = articleCydeliaRMobile.universCydeLia;
 
 
             SocieteCydeliaRMobileV1 societeCydeliaRMobile = (db.GetArticleAvecSociete(bundleIntent.GetInt("ArticleCydeLiaCle"), true)).societeAisRM;

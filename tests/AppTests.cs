@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using CydeLiaStub;
+using Pelnerex.Models;
+using Xunit;
+
+namespace Tests
+{
+    // The app's jobs on the device, in process, against a fresh back end on its sample data
+    [Collection("CydeLia")]
+    public abstract class AppTests : IDisposable
+    {
+        protected readonly Device Device = new Device();
+        protected IDisposable Server;
+        private readonly int port = LibraryFixture.FreePort();
+        private readonly string storage = Path.Combine(Path.GetTempPath(), "pelnerex-" + Guid.NewGuid().ToString("N"));
+
+        protected AppTests()
+        {
+            StartServer();
+            Environment.SetEnvironmentVariable("CYDELIA_WS_URL", "http://127.0.0.1:" + port + "/");
+            Globals.OfferUniverseKeys = new List<int>();
+            Globals.OfferCategoryKeys = new List<int>();
+            Globals.StoreUniverseKeys = new List<int>();
+            Globals.StoreCategoryKeys = new List<int>();
+        }
+
+        protected void StartServer() => Server = CydeLiaServer.Start(Path.Combine(AppContext.BaseDirectory, "data.json"), port);
+
+        protected void StopServer() { Server?.Dispose(); Server = null; }
+
+        // Starts the app; unless asked for the slideshow, the first run hides it and goes through the splash
+        protected string Start(bool online = true, bool slideshow = false)
+        {
+            string screen = Check(Device.Start(storage, online));
+            if (!slideshow && screen.Contains("SlideshowActivity"))
+            {
+                Run("check hide", "tap button");
+            }
+            return Device.Screen();
+        }
+
+        // Runs the commands, fails on a crash, and gives the screen after the last one
+        protected string Run(params string[] commands)
+        {
+            foreach (string c in commands)
+            {
+                Check(Device.Run(c));
+            }
+            return Check(Device.Screen());
+        }
+
+        private static string Check(string output)
+        {
+            Assert.DoesNotContain("crash:", output);
+            return output;
+        }
+
+        public void Dispose()
+        {
+            StopServer();
+            try { Directory.Delete(storage, true); } catch (IOException) { }
+        }
+    }
+}
