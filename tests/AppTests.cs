@@ -33,8 +33,8 @@ namespace Tests
         // Starts the app; unless asked for the slideshow, the first run hides it and goes through the splash
         protected string Start(bool online = true, bool slideshow = false)
         {
-            string screen = Check(Device.Start(storage, online));
-            if (!slideshow && screen.Contains("SlideshowActivity"))
+            Check(Device.Start(storage, online));
+            if (!slideshow && Device.Screen().Contains("SlideshowActivity"))
             {
                 Run("check hide", "tap button");
             }
