@@ -10,13 +10,6 @@ namespace Tests
     {
         const string NoNetwork = "dialog: \"Nessuna rete\"";
 
-        // First run with the slideshow hidden (AppTests.Start does not hide it: Device.Start gives no screen)
-        string StartHidden(bool online = true)
-        {
-            Start(online, slideshow: true);
-            return Run("check hide", "tap button");
-        }
-
         [Fact]
         public void SlideshowShowsFourSlidesAndComesBackUnlessHidden()
         {
@@ -33,7 +26,7 @@ namespace Tests
         [Fact]
         public void SplashShowsTheVersionSyncsAndOpensTheMainScreenWithItsDrawer()
         {
-            string screen = StartHidden();
+            string screen = Start();
             string splash = Device.Frames.Find(f => f.StartsWith("activity: SplashActivity"));
             Assert.Contains("updatingData (TextView) \"Aggiornamento dei dati in corso...\\nv1.0\"", splash);
             Assert.Contains("title=\"Offerte\" count=\"5\"", screen);
@@ -43,7 +36,7 @@ namespace Tests
         [Fact]
         public void SecondStartSkipsTheSlideshow()
         {
-            StartHidden();
+            Start();
             Device.Frames.Clear();
             Assert.Contains("activity: MainActivity", Start(slideshow: true));
             string frames = string.Join("\n", Device.Frames);
@@ -54,7 +47,7 @@ namespace Tests
         [Fact]
         public void OfflineOrWithoutBackEndTheAppStillReachesTheMainScreen()
         {
-            string screen = StartHidden(online: false);
+            string screen = Start(online: false);
             Assert.Contains("activity: SlideshowActivity", screen);
             Assert.Contains(NoNetwork, screen);
             Assert.Contains("activity: MainActivity", Run("dialog positive"));
@@ -71,7 +64,7 @@ namespace Tests
         [Fact]
         public void SplashRebuildsAnOldSchemaAndKeepsTheSettings()
         {
-            StartHidden();
+            Start();
             using (var c = new SQLiteConnection(Pelnerex.Helpers.FileAccessHelper.GetLocalFilePath("AAiS.db3")))
             {
                 c.Update(new Config { id = 1, bddSchemaVersion = Globals.bddVersion + 1 });
