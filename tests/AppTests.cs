@@ -26,7 +26,7 @@ namespace Tests
             Globals.StoreCategoryKeys = new List<int>();
         }
 
-        protected void StartServer() => Server = CydeLiaServer.Start(Path.Combine(AppContext.BaseDirectory, "data.json"), port);
+        protected void StartServer(string data = null) => Server = CydeLiaServer.Start(data ?? Path.Combine(AppContext.BaseDirectory, "data.json"), port);
 
         protected void StopServer() { Server?.Dispose(); Server = null; }
 
@@ -39,6 +39,13 @@ namespace Tests
                 Run("check hide", "tap button");
             }
             return Device.Screen();
+        }
+
+        // Starts the app and opens a section of the drawer (1 offers, 2 stores, 3 news, 4 my account)
+        protected string Section(int position)
+        {
+            Start();
+            return Run("drawer open", "tap left_drawer " + position);
         }
 
         // Runs the commands, fails on a crash, and gives the screen after the last one

@@ -5,11 +5,10 @@ namespace Tests
 {
     public class FilterTests : AppTests
     {
-        // Section 1 offers, 2 stores; the slideshow is passed by hand (Device.Start gives no screen to Start)
         private string OpenFilter(int section)
         {
-            Start(slideshow: true);
-            return Run("check hide", "tap button", "drawer open", "tap left_drawer " + section, "menu Filtra");
+            Section(section);
+            return Run("menu Filtra");
         }
 
         [Fact]

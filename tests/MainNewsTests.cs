@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using CydeLiaStub;
 using Xunit;
 
 namespace Tests
@@ -12,17 +11,10 @@ namespace Tests
         private static string Items(string screen, string list) =>
             string.Join("\n", screen.Split('\n').SkipWhile(l => !l.Contains(list + " (")).Skip(1).TakeWhile(l => l.TrimStart().StartsWith("[")));
 
-        // First run: past the slideshow and the splash to the main screen
-        private string Home()
-        {
-            Start(slideshow: true);
-            return Run("check hide", "tap button");
-        }
-
         [Fact]
         public void DrawerShowsTheSectionsAndHomeTilesCountUnread()
         {
-            string screen = Home();
+            string screen = Start();
             Assert.Contains("[0] icon=svg/icomoon_offers title=\"Offerte\" count=\"5\"", screen);
             Assert.Contains("[1] icon=svg/icomoon_stores title=\"Strutture\" count=\"3\"", screen);
             Assert.Contains("[2] icon=svg/icomoon_news title=\"Notizie\" count=\"3\"", screen);
@@ -45,7 +37,7 @@ namespace Tests
         [Fact]
         public void PositionExtraOpensOffersOrStores()
         {
-            Home();
+            Start();
             // Up from an offer seen from a store → offers; up from a store seen from an offer → stores
             string screen = Run("drawer open", "tap left_drawer 2", "tap recyclerView 1", "menu storeDetailMenu_Offers", "menu home");
             Assert.Contains("activity: MainActivity", screen);
@@ -59,7 +51,7 @@ namespace Tests
         [Fact]
         public void NewsListSortsSearchesAndGreysRead()
         {
-            Home();
+            Start();
             string list = Items(Run("drawer open", "tap left_drawer 3"), "recyclerView");
             Assert.Matches("bici(.|\n)*Festa(.|\n)*Apertura", list);
             Assert.DoesNotContain("(grey)", list);
@@ -78,7 +70,7 @@ namespace Tests
         [Fact]
         public void NewsDetailShowsArticleStoreAddressValidityAndDescription()
         {
-            Home();
+            Start();
             string screen = Run("drawer open", "tap left_drawer 3", "tap recyclerView 1");
             Assert.Contains("title: Notizia", screen);
             Assert.Contains("image=http://media.campingtravelclub.it/dolomitisole/festa.jpg", screen);
@@ -113,10 +105,8 @@ namespace Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, data.ToJsonString());
             StopServer();
-            int port = LibraryFixture.FreePort();
-            Server = CydeLiaServer.Start(file, port);
-            Environment.SetEnvironmentVariable("CYDELIA_WS_URL", "http://127.0.0.1:" + port + "/");
-            string screen = Home();
+            StartServer(file);
+            string screen = Start();
             Assert.Contains("title=\"Notizie\" count=\"0\"", screen);
             screen = Run("tap recyclerList 2");
             Assert.Contains("dialog: \"Nessun dato\" \"Nessuna notizia disponibile.\"", screen);

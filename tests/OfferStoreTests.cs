@@ -5,12 +5,6 @@ namespace Tests
     // Jobs 7-11 and 13: offers, offer detail, stores, store detail, offers of a store, map
     public class OfferStoreTests : AppTests
     {
-        private string Section(int position)
-        {
-            Start(slideshow: true);
-            return Run("check hide", "tap button", "drawer open", "tap left_drawer " + position);
-        }
-
         [Fact]
         public void OffersListTheirTabsTypesAndTheOpenedOneGreysInTheAllTab()
         {
