@@ -1,23 +1,13 @@
-using System;
-using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using Android.Widget;
 using AppsCydeLia.Db;
-using CydeLiaStub;
 using Xunit;
 
 namespace Tests
 {
     public class AccountTests : AppTests
     {
-        // AppTests.Start only sees the slideshow in Device.Start's output, which holds no screen
-        private new void Start()
-        {
-            if (base.Start().Contains("SlideshowActivity"))
-                Run("check hide", "tap button");
-        }
-
         private string Login(params string[] more)
         {
             Start();
@@ -92,14 +82,8 @@ namespace Tests
         [Fact]
         public void BenefitsWithoutBalancesOrBackEnd()
         {
-            JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-            data["porteurs"][0]["cartes"][0]["soldes"] = new JsonArray();
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, data.ToJsonString());
-            StopServer();
-            Server = CydeLiaServer.Start(file, new Uri(Environment.GetEnvironmentVariable("CYDELIA_WS_URL")).Port);
+            StartServer(data => data["porteurs"][0]["cartes"][0]["soldes"] = new JsonArray());
             Login();
-            File.Delete(file);
             Assert.Contains("dialog: \"Nessun dato\"", Run("tap recyclerList 0"));
             StopServer();
             string screen = Run("dialog positive", "menu home", "tap recyclerList 0");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json.Nodes;
 using CydeLiaStub;
 using Pelnerex.Models;
 using Xunit;
@@ -27,6 +28,18 @@ namespace Tests
         }
 
         protected void StartServer(string data = null) => Server = CydeLiaServer.Start(data ?? Path.Combine(AppContext.BaseDirectory, "data.json"), port);
+
+        // Restarts the back end on the sample data changed by the test
+        protected void StartServer(Action<JsonNode> change)
+        {
+            JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+            change(data);
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToJsonString());
+            StopServer();
+            StartServer(file);
+            File.Delete(file);
+        }
 
         protected void StopServer() { Server?.Dispose(); Server = null; }
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -96,22 +94,19 @@ namespace Tests
         [Fact]
         public void NoNewsRaisesTheNoDataAlert()
         {
-            JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-            JsonArray articles = data["referentiel"]["articles"].AsArray();
-            foreach (JsonNode a in articles.Where(a => (int)a["articleCydelia"]["type"] == 1).ToList())
+            StartServer(data =>
             {
-                articles.Remove(a);
-            }
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, data.ToJsonString());
-            StopServer();
-            StartServer(file);
+                JsonArray articles = data["referentiel"]["articles"].AsArray();
+                foreach (JsonNode a in articles.Where(a => (int)a["articleCydelia"]["type"] == 1).ToList())
+                {
+                    articles.Remove(a);
+                }
+            });
             string screen = Start();
             Assert.Contains("title=\"Notizie\" count=\"0\"", screen);
             screen = Run("tap recyclerList 2");
             Assert.Contains("dialog: \"Nessun dato\" \"Nessuna notizia disponibile.\"", screen);
             Assert.DoesNotContain("itemSearch", screen);
-            File.Delete(file);
         }
     }
 }

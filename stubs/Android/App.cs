@@ -97,7 +97,6 @@ namespace Android.App
             a.SetState(0);
             a.OnDestroy();
             Stack.Remove(a);
-            Dialogs.RemoveAll(d => d.Context == a);
         }
 
         internal static void BuildMenu(Activity a)
