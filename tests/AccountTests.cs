@@ -70,6 +70,7 @@ namespace Tests
         {
             Login();
             string screen = Run("tap recyclerList 0");
+            Assert.Contains("iconLogo (ImageView) image=drawable/carte_58", screen);
             Assert.Contains("6 items", screen);
             Assert.Contains("picto=svg/icomoon_identite name=\"CampingTravelClub\" balance=\"Saldo: 25.5 €\"", screen);
             Assert.Contains("picto=svg/icomoon_fidelity name=\"Camping Baia Verde\" balance=\"Punti: 120\"", screen);
@@ -134,6 +135,9 @@ namespace Tests
             Assert.Contains("error=\"Massimo 50 caratteri\"", screen);
             Assert.Contains("error=\"Data non valida (gg/mm/aaaa)\"", screen);
             Assert.Contains("dialog: \"Dati non validi\"", screen);
+            // A birthday that is not a date: the picker opens on today
+            screen = Run("dialog positive", "type inputBirthday 1980", "tap inputBirthday");
+            Assert.Contains("(date " + System.DateTime.Today.ToString("dd'/'MM'/'yyyy") + ")", screen);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using AppsCydeLia.Db;
 using Xunit;
 
 namespace Tests
@@ -107,6 +108,12 @@ namespace Tests
             screen = Run("tap recyclerList 2");
             Assert.Contains("dialog: \"Nessun dato\" \"Nessuna notizia disponibile.\"", screen);
             Assert.DoesNotContain("itemSearch", screen);
+            // The news come in later (the splash's sync): pulling to refresh shows them
+            StopServer();
+            StartServer();
+            Assert.Equal(1, DBSqlite.GetInstance().RC_RegisterDevice().Result);
+            screen = Run("dialog positive", "tap NewsFragment_SwipeRefreshLayout");
+            Assert.Contains("recyclerView (RecyclerView) 3 items", screen);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Text.Json.Nodes;
+using Pelnerex.Models;
 using Xunit;
 
 namespace Tests
@@ -94,6 +96,28 @@ namespace Tests
             screen = Run("tap recyclerView 0");
             Assert.Contains("widget_images_header_top (ViewPager) page 0/1\n    image_slide_item_image (ImageView) image=drawable/logo_58", screen);
             Assert.Contains("\"Valido tutta la stagione.\"", screen);
+        }
+
+        [Fact]
+        public void WithoutTheDomainsLogoItemsWithoutPhotoShowTheDefaultImages()
+        {
+            StartServer(data =>
+            {
+                data["domaineCle"] = 59;
+                data["referentiel"]["societes"][0]["media"] = new JsonArray();
+            });
+            Globals.listProfils[0].domainKey = 59;
+            try
+            {
+                Assert.Contains("media=drawable/defaultThumbnail picto=svg/meuble_offer title=\"Chalet in legno\"", Section(1));
+                Assert.Contains("image_slide_item_image (ImageView) image=drawable/defaultDrawable", Run("tap recyclerOfferView 2"));
+                Assert.Contains("media=drawable/defaultThumbnail title=\"Camping Baia Verde\"", Run("back", "drawer open", "tap left_drawer 2"));
+                Assert.Contains("media=drawable/defaultThumbnail", Run("drawer open", "tap left_drawer 3"));
+            }
+            finally
+            {
+                Globals.listProfils[0].domainKey = 58;
+            }
         }
 
         [Fact]

@@ -282,6 +282,7 @@ namespace Android.App
         public FragmentManager ChildFragmentManager => Child ?? (Child = NewManager());
         internal virtual FragmentManager NewManager() { return new FragmentManager(Activity, this); }
         public View View { get; private set; }
+        public Android.OS.Bundle Arguments { get; set; }
         internal bool IsAdded => Manager != null && Manager.Added.Contains(this);
         public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
 

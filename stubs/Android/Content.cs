@@ -212,7 +212,12 @@ namespace Android.Content.Res
             return v.EndsWith("px") ? num : num * DisplayMetrics.Density;
         }
 
-        public int GetIdentifier(string name, string defType, string defPackage) { return IdOf(defType, name); }
+        // As on Android, the resources made from files (drawable, mipmap, raw, layout, menu) are named in lower case.
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            var fromFile = defType == "drawable" || defType == "mipmap" || defType == "raw" || defType == "layout" || defType == "menu";
+            return fromFile && name != name.ToLowerInvariant() ? 0 : IdOf(defType, name);
+        }
 
         public string GetResourceName(int id)
         {

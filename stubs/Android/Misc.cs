@@ -147,7 +147,9 @@ namespace Android.Webkit
         internal string Data;
         public WebView(Context context) : base(context) { }
         public WebView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        public void LoadData(string data, string mimeType, string encoding) { Data = data; }
+        // As on Android, data not in base64 is read as a percent-encoded data URI: a '#' starts its fragment.
+        public void LoadData(string data, string mimeType, string encoding) { Data = System.Uri.UnescapeDataString(data.Split('#')[0]); }
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { Data = data; }
     }
 }
 

@@ -106,6 +106,7 @@ namespace Android.OS
         internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
         T Get<T>(string key, T def) { return Map.TryGetValue(key, out var v) && v is T t ? t : def; }
         public string GetString(string key) { return Get<string>(key, null); }
+        public void PutString(string key, string value) { Map[key] = value; }
         public int GetInt(string key) { return Get(key, 0); }
         public int GetInt(string key, int def) { return Get(key, def); }
     }

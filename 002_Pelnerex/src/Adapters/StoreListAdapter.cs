@@ -82,7 +82,7 @@ namespace Pelnerex.Adapters
             }
             else
             {
-                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(nameIcon, "drawable", context.PackageName)))
+                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(nameIcon.ToLower(), "drawable", context.PackageName)))
                 .Placeholder(Resource.Drawable.logoThumbnail)
                 .Error(context.Resources.GetIdentifier(nameIcon.ToLower(), "drawable", context.PackageName))
                 .Into(viewHolder.Media);

@@ -64,7 +64,7 @@ namespace Pelnerex.Adapters
             }
             else
             {
-                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(DefaultDrawable, "drawable", context.PackageName))).Placeholder(Resource.Drawable.placeholder_loading).Error(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName)).Into(ivImage);
+                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName))).Placeholder(Resource.Drawable.placeholder_loading).Error(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName)).Into(ivImage);
             }
 
             container.AddView(view);

@@ -79,7 +79,7 @@ namespace Pelnerex.Adapters
             }
             else
             {
-                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(DefaultDrawable, "drawable", context.PackageName))).Placeholder(Resource.Drawable.placeholder_loading).Error(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName)).Into(viewHolder.Media);
+                Glide.With(context).Load(context.Resources.GetResourceName(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName))).Placeholder(Resource.Drawable.placeholder_loading).Error(context.Resources.GetIdentifier(DefaultDrawable.ToLower(), "drawable", context.PackageName)).Into(viewHolder.Media);
             }
 
             viewHolder.Store.Text = item.Store;

@@ -282,7 +282,7 @@ namespace Pelnerex.Activities
             css += "sup { font-size: 0.5em }";
             css += "</style>";
             css += societeCydelia.commentaire;
-            webViewInfo.LoadData(css, "text/html; charset=utf-8", "utf-8");
+            webViewInfo.LoadDataWithBaseURL(null, css, "text/html", "utf-8", null);
 
             SupportInvalidateOptionsMenu();
         }

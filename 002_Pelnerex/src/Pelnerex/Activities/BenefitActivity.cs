@@ -194,6 +194,7 @@ namespace Pelnerex.Activities
             FindViewById<ImageView>(Resource.Id.iconNotification);
             
             var logo = FindViewById<ImageView>(Resource.Id.iconLogo);
+            db = DBSqlite.GetInstance();
             
             if (db != null && db.GetParametres(0).parametres.idProfil != null)
             {

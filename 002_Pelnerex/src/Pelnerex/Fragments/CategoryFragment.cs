@@ -12,8 +12,8 @@ namespace Pelnerex.Fragments
     //Onglet des catégories d'un filtre (type "offer" ou "store"): celles des univers choisis, toutes sinon
     public class CategoryFragment : Android.Support.V4.App.Fragment
     {
-        private Context context;
-        private string type;
+        // Dans les arguments: le système recrée le fragment avec eux (changement de configuration)
+        private string type => Arguments.GetString("type");
 
         public FilterOfferActivity Foa { get; set; }
         public FilterStoreActivity Fsa { get; set; }
@@ -21,16 +21,17 @@ namespace Pelnerex.Fragments
         public static CategoryFragment newInstance(Context context, string type)
         {
             var fragment = new CategoryFragment();
-            fragment.context = context;
-            fragment.type = type;
-            fragment.Foa = context as FilterOfferActivity;
-            fragment.Fsa = context as FilterStoreActivity;
+            fragment.Arguments = new Bundle();
+            fragment.Arguments.PutString("type", type);
             return fragment;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.fragment_recycler, container, false);
+
+            Foa = Activity as FilterOfferActivity;
+            Fsa = Activity as FilterStoreActivity;
 
             var universeKeys = type == "offer" ? Globals.OfferUniverseKeys : Globals.StoreUniverseKeys;
             var categoryKeys = type == "offer" ? Globals.OfferCategoryKeys : Globals.StoreCategoryKeys;
@@ -40,8 +41,8 @@ namespace Pelnerex.Fragments
                 category.IsSelected = categoryKeys.Contains(category.Id);
 
             var recyclerView = view.FindViewById<RecyclerView>(Resource.Id.recyclerList);
-            recyclerView.SetLayoutManager(new LinearLayoutManager(context));
-            recyclerView.SetAdapter(new CategoryListAdapter(context, listCategories, this, type));
+            recyclerView.SetLayoutManager(new LinearLayoutManager(Activity));
+            recyclerView.SetAdapter(new CategoryListAdapter(Activity, listCategories, this, type));
 
             return view;
         }

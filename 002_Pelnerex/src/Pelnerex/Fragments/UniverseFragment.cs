@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Android.OS;
 using Android.Support.V7.Widget;
 using Android.Views;
+using AppsCydeLia.Db;
 using AppsCydeLia.ModelsExternes;
 using Pelnerex.Activities;
 using Pelnerex.Adapters;
@@ -13,7 +14,8 @@ namespace Pelnerex.Fragments
     public class UniverseFragment : Android.Support.V4.App.Fragment
     {
         private List<UniverseViewModel> listUniverses;
-        private string type;
+        // Dans les arguments: le système recrée le fragment avec eux (changement de configuration)
+        private string type => Arguments.GetString("type");
 
         public FilterOfferActivity Foa { get; set; }
         public FilterStoreActivity Fsa { get; set; }
@@ -22,7 +24,8 @@ namespace Pelnerex.Fragments
         {
             var fragment = new UniverseFragment();
             fragment.listUniverses = list;
-            fragment.type = type;
+            fragment.Arguments = new Bundle();
+            fragment.Arguments.PutString("type", type);
             return fragment;
         }
 
@@ -34,6 +37,7 @@ namespace Pelnerex.Fragments
 
             Foa = Activity as FilterOfferActivity;
             Fsa = Activity as FilterStoreActivity;
+            listUniverses = listUniverses ?? DBSqlite.GetInstance().GetListeUniverseViewModel();
 
             foreach (var universe in listUniverses)
                 universe.IsSelected = UniverseKeys.Contains(universe.Id);

@@ -160,7 +160,9 @@ namespace Pelnerex.Fragments
 			listNews = loadViewModel(bSearch ? searchView.Query : null);
 			populateListNews();
 
-			if (adapter != null && !areEquals(adapter.GetListNews(), listNews))
+			if (adapter == null && listNews.Count > 0)
+				SetAdapter();
+			else if (adapter != null && !areEquals(adapter.GetListNews(), listNews))
 			{
 				adapter.GetListNews().Clear();
 				adapter.GetListNews().AddRange(listNews);

@@ -253,13 +253,13 @@ namespace Pelnerex.Activities
                     article.description = "<body text=\"" + Resources.GetString(Resource.String.offer_detail_description_color) + "\">" + article.description + "</body>";
                 }
 
-                description.LoadData(article.description, "text/html; charset=utf-8", "utf-8");
+                description.LoadDataWithBaseURL(null, article.description, "text/html", "utf-8", null);
             }
             else
             {
                 string descriptionText = I18NPortable.I18N.Current["NewsDetail.NoDescription"];
                 descriptionText = WebUtility.HtmlEncode(descriptionText);
-                description.LoadData("<p style=\"color: " + Resources.GetString(Resource.String.offer_detail_description_color) + "\">" + descriptionText + "</p>", "text/html; charset=utf-8", "utf-8");
+                description.LoadDataWithBaseURL(null, "<p style=\"color: " + Resources.GetString(Resource.String.offer_detail_description_color) + "\">" + descriptionText + "</p>", "text/html", "utf-8", null);
             }
         }
 

@@ -174,7 +174,7 @@ namespace Pelnerex.Activities
 			source += "</style>";
 			source += article.description;
 
-			description.LoadData(source, "text/html; charset=utf-8", "utf-8");
+			description.LoadDataWithBaseURL(null, source, "text/html", "utf-8", null);
         }
 
 

@@ -258,17 +258,24 @@ namespace Pelnerex.Fragments
         private void ShowDateFragment()
         {
             HideKeyboard();
-            //We send the current birthday field if it's not blank
+            //We send the current birthday field if it's not blank (the current date if it isn't a date)
             //else we send the birthday from the DB if there is one
             //else we send the current date
             DateTime date = new DateTime();
             if(!string.IsNullOrWhiteSpace(inputBirthday.Text))
             {
-                int day = int.Parse(inputBirthday.Text.Substring(0, 2));
-                int month = int.Parse(inputBirthday.Text.Substring(3, 2));
-                int year = int.Parse(inputBirthday.Text.Substring(6, 4));
+                try
+                {
+                    int day = int.Parse(inputBirthday.Text.Substring(0, 2));
+                    int month = int.Parse(inputBirthday.Text.Substring(3, 2));
+                    int year = int.Parse(inputBirthday.Text.Substring(6, 4));
 
-                date = new DateTime(year, month, day);
+                    date = new DateTime(year, month, day);
+                }
+                catch (Exception)
+                {
+                    date = DateTime.Now;
+                }
             } else if (birthday != null && !birthday.ToString("dd'/'MM'/'yyyy").Equals("01/01/0001"))
             {
                 date = birthday;
