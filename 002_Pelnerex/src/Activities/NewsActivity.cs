@@ -86,8 +86,7 @@ namespace Pelnerex.Activities
 			catch (Exception) { }
 
             // Intent
-			var intent = Intent;
-            bundleIntent = intent.Extras;            
+            bundleIntent = Intent.Extras;            
 
 			// Async Task
 			new AsyncHttpTask(this).Execute();
@@ -128,7 +127,7 @@ namespace Pelnerex.Activities
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (medias[i].type == 1)
+                    if (medias[i].type == (int)DBSqlite.TypeMedia.Photo)
                     {
                         listUri.Add(medias[i].uri);
                         uriNumber++;
@@ -139,7 +138,7 @@ namespace Pelnerex.Activities
             {
                 for (int i = 0; i < count_store; i++)
                 {
-                    if (store_medias[i].type == 1)
+                    if (store_medias[i].type == (int)DBSqlite.TypeMedia.Photo)
                     {
                         listUri.Add(store_medias[i].uri);
                         uriNumber++;

@@ -86,8 +86,7 @@ namespace Pelnerex.Activities
 			catch (Exception) { }
 
             // Intent
-			var intent = Intent;
-			bundleIntent = intent.Extras;
+			bundleIntent = Intent.Extras;
 
 			// Async Task
 			new AsyncHttpTask(this).Execute();
@@ -136,7 +135,7 @@ namespace Pelnerex.Activities
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (medias[i].type == 1)
+                    if (medias[i].type == (int)DBSqlite.TypeMedia.Photo)
                     {
                         listUri.Add(medias[i].uri);
                         uriNumber++;

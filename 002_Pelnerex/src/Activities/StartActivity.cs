@@ -49,9 +49,7 @@ namespace Pelnerex.Activities
 
             db.domaineCle = Models.Globals.listProfils[0].domainKey;
 
-            string misc = string.Empty;
-            AppsCydeLia.ModelsWebservices.AppInfos appInfos = new AppsCydeLia.ModelsWebservices.AppInfos() { os = "Android", osVersion = Android.OS.Build.VERSION.Release, appli = "CampingTravelClub.it", appliVersion = PackageManager.GetPackageInfo(PackageName, 0).VersionName, appliBuild = "1.0.0", misc = misc, uid = param.uid, language = "it" };
-            db.appInfos = appInfos;
+            db.appInfos = new AppsCydeLia.ModelsWebservices.AppInfos() { os = "Android", osVersion = Android.OS.Build.VERSION.Release, appli = "CampingTravelClub.it", appliVersion = PackageManager.GetPackageInfo(PackageName, 0).VersionName, appliBuild = "1.0.0", misc = string.Empty, uid = param.uid, language = "it" };
             db.domaineCle = Models.Globals.listProfils[db.GetParametres(0).parametres.idProfil.Value].domainKey;
 
             // -------------------

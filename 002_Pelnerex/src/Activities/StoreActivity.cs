@@ -114,8 +114,7 @@ namespace Pelnerex.Activities
                 db = DBSqlite.GetInstance();
             }
             catch (System.Exception) { }
-            Intent intent = this.Intent;
-            bundleIntent = intent.Extras;
+            bundleIntent = Intent.Extras;
 
             // Utilisation de la tâche async HTTP
             new AsyncHttpTask(this).Execute();
@@ -157,9 +156,7 @@ namespace Pelnerex.Activities
                 }
 
                 // Dépaquetage des articles / Utilité
-                _ = articleCydeLiaRmobile.categorieCydeLia;
                 var mediaArticle = articleCydeLiaRmobile.media;
-                _ = articleCydeLiaRmobile.universCydeLia;
 
                 // Dépaquetage des articles / Stats
                 var articleCydeliaStat = articleCydeLiaRmobile.articleCydeliaStats;

@@ -37,13 +37,12 @@ namespace Pelnerex.Adapters
 
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            LayoutInflater inflater = context.GetSystemService("layout_inflater") as LayoutInflater;
+            LayoutInflater inflater = context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
             View view = inflater.Inflate(Resource.Layout.image_slide_item, container, false);
             ImageView ivImage = view.FindViewById<ImageView>(Resource.Id.image_slide_item_image);
 
             String DefaultDrawable = "";
-            int domainKey = 0;
-            domainKey = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
+            int domainKey = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
             if (domainKey != 0)
             {
                 DefaultDrawable = "logo_" + domainKey;

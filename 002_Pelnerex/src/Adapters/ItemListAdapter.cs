@@ -57,8 +57,7 @@ namespace Pelnerex.Adapters
             ItemViewModel item = listItems[position];
 
             String DefaultDrawable = "";
-            int domainKey = 0;
-            domainKey = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
+            int domainKey = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
             if (domainKey != 0)
             {
                 DefaultDrawable = "logo_" + domainKey;
@@ -93,7 +92,7 @@ namespace Pelnerex.Adapters
             }
             else
             {
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     viewHolder.Summary.Text = Html.FromHtml(item.Summary, FromHtmlOptions.ModeCompact).ToString();
                 }

@@ -48,16 +48,13 @@ namespace Pelnerex.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            Context context = this.context;
-
             ViewHolder viewHolder = holder as ViewHolder;
 
             OfferViewModel newsViewModel = this.listNews[position];
 
             // Background image
             string nameIcon = "";
-            int keyIcon = 0;
-            keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
+            int keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
             if (keyIcon != 0)
             {
                 nameIcon = "logo_" + keyIcon;
@@ -96,7 +93,7 @@ namespace Pelnerex.Adapters
                 viewHolder.Summary.Text = string.Empty;
             else
             {
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                     viewHolder.Summary.Text = Html.FromHtml(newsViewModel.Summary, FromHtmlOptions.ModeCompact).ToString().Replace("\\", "");
                 else
                     viewHolder.Summary.Text = Html.FromHtml(newsViewModel.Summary).ToString().Replace("\\", "");

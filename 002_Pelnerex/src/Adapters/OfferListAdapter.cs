@@ -32,7 +32,6 @@ namespace Pelnerex.Adapters
             fadeImage.Duration = 300;
             fadeImage.Interpolator = new OvershootInterpolator();
             imageView.StartAnimation(fadeImage);
-            var p = (ViewGroup)imageView.Parent;
         }
 
         public bool isVisible = true;
@@ -59,16 +58,13 @@ namespace Pelnerex.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            Context context = this.context;
-
             ViewHolder viewHolder = holder as ViewHolder;
 
             OfferViewModel offerViewModel = this.listOffers[position];
 
             // Background image
             string nameIcon = "";
-            int keyIcon = 0;
-            keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
+            int keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
             if (keyIcon != 0)
             {
                 nameIcon = "logo_" + keyIcon;
@@ -110,7 +106,7 @@ namespace Pelnerex.Adapters
                 viewHolder.Summary.Text = string.Empty;
             else
             {
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                     viewHolder.Summary.Text = Html.FromHtml(offerViewModel.Summary, FromHtmlOptions.ModeCompact).ToString().Replace("\\", "");
                 else
                     viewHolder.Summary.Text = Html.FromHtml(offerViewModel.Summary).ToString().Replace("\\", "");

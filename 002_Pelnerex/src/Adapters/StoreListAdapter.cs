@@ -49,16 +49,13 @@ namespace Pelnerex.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            Context context = this.context;
-
             ViewHolder viewHolder = holder as ViewHolder;
 
             StoreViewModel storeViewModel = this.listStores[position];
 
             // Background image
             string nameIcon = "";
-            int keyIcon = 0;
-            keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
+            int keyIcon = Globals.listProfils[DBSqlite.GetInstance().GetParametres(0).parametres.idProfil.Value].domainKey;
             if(keyIcon != 0)
             {
                 nameIcon = "logo_" + keyIcon;

@@ -294,7 +294,7 @@ namespace Pelnerex.Fragments
                     adapter.NotifyDataSetChanged();
 
                     InputMethodManager imm = (InputMethodManager)this.Activity.GetSystemService(Context.InputMethodService);
-                    imm.HideSoftInputFromWindow(this.Activity.CurrentFocus.WindowToken, 0);
+                    imm.HideSoftInputFromWindow(this.Activity.CurrentFocus.WindowToken, HideSoftInputFlags.None);
                 }
                 else
                 {

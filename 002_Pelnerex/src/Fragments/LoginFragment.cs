@@ -198,8 +198,8 @@ namespace Pelnerex.Fragments
 
         private void HideKeyboard()
         {
-            imm.HideSoftInputFromWindow(inputLogin.WindowToken, 0);
-            imm.HideSoftInputFromWindow(inputPassword.WindowToken, 0);
+            imm.HideSoftInputFromWindow(inputLogin.WindowToken, HideSoftInputFlags.None);
+            imm.HideSoftInputFromWindow(inputPassword.WindowToken, HideSoftInputFlags.None);
             layout.RequestFocus();
         }
 
@@ -224,12 +224,12 @@ namespace Pelnerex.Fragments
             }
             else
             {
-                imm.HideSoftInputFromWindow(inputLogin.WindowToken, 0);
+                imm.HideSoftInputFromWindow(inputLogin.WindowToken, HideSoftInputFlags.None);
                 inputLayoutLogin.ErrorEnabled = false;
                 inputLayoutLogin.Error = null;
                 inputLayoutLogin.RefreshDrawableState();
 
-                imm.HideSoftInputFromWindow(inputPassword.WindowToken, 0);
+                imm.HideSoftInputFromWindow(inputPassword.WindowToken, HideSoftInputFlags.None);
                 inputLayoutPassword.ErrorEnabled = false;
                 inputLayoutPassword.Error = null;
                 inputLayoutPassword.RefreshDrawableState();

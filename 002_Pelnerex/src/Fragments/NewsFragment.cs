@@ -250,7 +250,7 @@ namespace Pelnerex.Fragments
 					}
 					
 					InputMethodManager inputMethodManager = (InputMethodManager)this.Activity.GetSystemService(Context.InputMethodService);
-					inputMethodManager.HideSoftInputFromWindow(this.Activity.CurrentFocus.WindowToken, 0);
+					inputMethodManager.HideSoftInputFromWindow(this.Activity.CurrentFocus.WindowToken, HideSoftInputFlags.None);
 				}
 				else
 				{

@@ -212,7 +212,7 @@ namespace Pelnerex.Fragments {
 					}
 
 					var imm = (Android.Views.InputMethods.InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
-					imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, 0); //fermer clavier
+					imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None); //fermer clavier
 				}
 				else {
 					var builder = new Android.App.AlertDialog.Builder(Activity, Resource.Style.AlertDialogTheme);

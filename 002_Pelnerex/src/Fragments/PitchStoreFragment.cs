@@ -127,7 +127,7 @@ namespace Pelnerex.Fragments
             if ((RebuildStores  & FilterFlags.AllButRentalStay) == FilterFlags.AllButRentalStay) //Si l'on a besoin de mettre à jour la liste des magasins (selon une recherche ou un choix de filtre)
             {
                 RebuildList();
-                RebuildStores &= ~(FilterFlags.AllButRentalStay & ~FilterFlags.On); //On retire l'indicateur approprié
+                RebuildStores &= ~FilterFlags.Offers; //On retire l'indicateur approprié
 
                 if (RebuildStores == FilterFlags.On) //Si l'on avait que l'indicateur général de mise à jour,
                     RebuildStores = FilterFlags.Aucun; //désactivation de l'indicateur général également

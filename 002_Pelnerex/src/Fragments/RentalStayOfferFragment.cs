@@ -60,15 +60,13 @@ namespace Pelnerex.Fragments
 
         public List<OfferViewModel> loadViewModel(string search = null)
         {
-            var listViewmodel = new List<OfferViewModel>();
-            listViewmodel = db.GetListeOfferViewModel(
+            return db.GetListeOfferViewModel(
                 lstTypesArticles,
                 Globals.OfferUniverseKeys.Count > 0 ? Globals.OfferUniverseKeys : null,
                 Globals.OfferCategoryKeys.Count > 0 ? Globals.OfferCategoryKeys : null,
                 search,
-                default(int?)
+                null
             ).lstOfferViewModel;
-            return listViewmodel;
         }
 
         void populateListOffers()
@@ -348,7 +346,7 @@ namespace Pelnerex.Fragments
                     }
 
                     var imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
-                    imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, 0);
+                    imm.HideSoftInputFromWindow(Activity.CurrentFocus.WindowToken, HideSoftInputFlags.None);
                 }
                 else
                 {
