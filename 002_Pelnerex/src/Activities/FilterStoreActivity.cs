@@ -80,7 +80,7 @@ namespace Pelnerex.Activities
 
             fab = FindViewById<Android.Support.Design.Widget.FloatingActionButton>(Resource.Id.fab);
 
-            fab.Click += (a, b) =>
+            fab.Click += (sender, e) =>
             {
                 Finish();
             };

@@ -114,7 +114,7 @@ namespace Pelnerex.Activities
 
             Geolocalisation geolocation = societeCydeliaRMobile.geolocalisation;
             List<Media> store_medias = societeCydeliaRMobile.media;
-            Metier jobStore = societeCydeliaRMobile.metier;
+            Metier metier = societeCydeliaRMobile.metier;
             Societe store = societeCydeliaRMobile.societe;
             SocieteCydelia societeCydeLia = societeCydeliaRMobile.societeCydelia;
 
@@ -160,13 +160,13 @@ namespace Pelnerex.Activities
             widgetImagesHeaderTop.LayoutParameters = new FrameLayout.LayoutParams(screenWidth, screenWidth * 2 / 3);
             ImageSlideAdapter imageSlideAdapter = new ImageSlideAdapter(this, listUri, screenWidth);
             widgetImagesHeaderTop.Adapter = imageSlideAdapter;
-            CirclePageIndicator addOffersIndicator = FindViewById<CirclePageIndicator>(Resource.Id.widget_expire);
-            addOffersIndicator.SetViewPager(widgetImagesHeaderTop);
-            addOffersIndicator.SetRadius(4 * Resources.DisplayMetrics.Density);
-            addOffersIndicator.SetPageColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_paging_color)));
-            addOffersIndicator.SetStrokeColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_stroke_color)));
-            addOffersIndicator.SetStrokeWidth(1 * Resources.DisplayMetrics.Density);
-            addOffersIndicator.SetFillColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_fill_color)));
+            CirclePageIndicator imagesIndicator = FindViewById<CirclePageIndicator>(Resource.Id.widget_expire);
+            imagesIndicator.SetViewPager(widgetImagesHeaderTop);
+            imagesIndicator.SetRadius(4 * Resources.DisplayMetrics.Density);
+            imagesIndicator.SetPageColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_paging_color)));
+            imagesIndicator.SetStrokeColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_stroke_color)));
+            imagesIndicator.SetStrokeWidth(1 * Resources.DisplayMetrics.Density);
+            imagesIndicator.SetFillColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_fill_color)));
 
 
             // Details

@@ -112,13 +112,13 @@ namespace Pelnerex.Activities
 			ImageSlideAdapter imageSlideAdapter = new ImageSlideAdapter(this, listUri, screenWidth);
 			widgetImagesHeaderTop.Adapter = imageSlideAdapter;
 			widgetImagesHeaderTop.CurrentItem = 0;
-			CirclePageIndicator addOffersIndicator = FindViewById<CirclePageIndicator>(Resource.Id.widget_expire);
-			addOffersIndicator.SetViewPager(widgetImagesHeaderTop);
-			addOffersIndicator.SetRadius(4 * Resources.DisplayMetrics.Density);
-			addOffersIndicator.SetPageColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_paging_color)));
-			addOffersIndicator.SetStrokeColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_stroke_color)));
-			addOffersIndicator.SetStrokeWidth(1 * Resources.DisplayMetrics.Density);
-			addOffersIndicator.SetFillColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_fill_color)));
+			CirclePageIndicator imagesIndicator = FindViewById<CirclePageIndicator>(Resource.Id.widget_expire);
+			imagesIndicator.SetViewPager(widgetImagesHeaderTop);
+			imagesIndicator.SetRadius(4 * Resources.DisplayMetrics.Density);
+			imagesIndicator.SetPageColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_paging_color)));
+			imagesIndicator.SetStrokeColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_stroke_color)));
+			imagesIndicator.SetStrokeWidth(1 * Resources.DisplayMetrics.Density);
+			imagesIndicator.SetFillColor(Color.ParseColor(Resources.GetString(Resource.String.offer_detail_header_indicator_fill_color)));
 
             db.Statistiques_IncNbLectures(articleCydeliaRMobile.articleCydeliaStats);
 
@@ -194,10 +194,10 @@ namespace Pelnerex.Activities
 					CleanLists();
 					if (!bundleIntent.GetString("Prev").Equals("Offer"))
 					{
-						Intent intentActionLocalizationTmp = new Intent(this, typeof(MainActivity));
-						intentActionLocalizationTmp.PutExtra("Position", 1);
-						intentActionLocalizationTmp.SetFlags(ActivityFlags.ClearTop);
-						StartActivity(intentActionLocalizationTmp);
+						Intent mainIntent = new Intent(this, typeof(MainActivity));
+						mainIntent.PutExtra("Position", 1);
+						mainIntent.SetFlags(ActivityFlags.ClearTop);
+						StartActivity(mainIntent);
 					}
 					Finish();
 					break;

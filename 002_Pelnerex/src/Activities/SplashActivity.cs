@@ -69,7 +69,7 @@ namespace Pelnerex.Activities
                 // Mise à jour du schéma de la base
                 if (conf.bddSchemaVersion != Models.Globals.bddVersion)
                 {
-                    AppsCydeLia.Models.Parametres Param = db.GetParametres(0).parametres;
+                    AppsCydeLia.Models.Parametres param = db.GetParametres(0).parametres;
                     int? domaineCle = db.domaineCle;
                     AppsCydeLia.ModelsWebservices.AppInfos appInfos = db.appInfos;
 
@@ -82,7 +82,7 @@ namespace Pelnerex.Activities
                         db = AppsCydeLia.Db.DBSqlite.CreateInstance(new SQLite.SQLiteConnection(dbPath), dbPath);
                         db.WsInit(deferredPhotoLoad: true);
 
-                        db.SetParametres(Param);
+                        db.SetParametres(param);
                         db.domaineCle = domaineCle;
                         db.appInfos = appInfos;
                     }

@@ -162,36 +162,36 @@ namespace Pelnerex.Activities
                 var articleCydeliaStat = articleCydeLiaRmobile.articleCydeliaStats;
 
                 // On remplit le modèle d'offre
-                OfferViewModel noeud = new OfferViewModel();
-                noeud.Id = articleCydelia.articleCydelia_cle;
+                OfferViewModel offer = new OfferViewModel();
+                offer.Id = articleCydelia.articleCydelia_cle;
 
                 switch (articleCydelia.type)
                 {
                     case (int)DBSqlite.TypeArticle.Bons_plans:
-                        noeud.Picto = Resource.Drawable.picto_dispo_offers;
+                        offer.Picto = Resource.Drawable.picto_dispo_offers;
                         break;
                     case (int)DBSqlite.TypeArticle.Evenement:
-                        noeud.Picto = Resource.Drawable.picto_dispo_events;
+                        offer.Picto = Resource.Drawable.picto_dispo_events;
                         break;
                     default:
                         break;
                 }
-                noeud.Title = articleCydelia.titre;
-                noeud.Summary = articleCydelia.resume;
+                offer.Title = articleCydelia.titre;
+                offer.Summary = articleCydelia.resume;
                 if (societe != null)
                 {
                     if (string.IsNullOrEmpty(societe.enseigne))
                     {
-                        noeud.Store = string.Empty;
+                        offer.Store = string.Empty;
                     }
                     else
                     {
-                        noeud.Store = societe.enseigne;
+                        offer.Store = societe.enseigne;
                     }
                 }
                 else
                 {
-                    noeud.Store = string.Empty;
+                    offer.Store = string.Empty;
                 }
                 if (mediaArticle.Count > 0)
                 {
@@ -199,23 +199,23 @@ namespace Pelnerex.Activities
                     {
                         if (media.type == (int)DBSqlite.TypeMedia.Photo)
                         {
-                            noeud.UriMedia = media.uri;
+                            offer.UriMedia = media.uri;
                             break;
                         }
                     }
                 }
                 if (articleCydeliaStat != null)
                 {
-                    noeud.bFavorite = articleCydeliaStat.bFavori;
-                    noeud.bToRead = articleCydeliaStat.bALire;
+                    offer.bFavorite = articleCydeliaStat.bFavori;
+                    offer.bToRead = articleCydeliaStat.bALire;
                 }
                 else
                 {
-                    noeud.bFavorite = false;
-                    noeud.bToRead = false;
+                    offer.bFavorite = false;
+                    offer.bToRead = false;
                 }
 
-                listOffers.Add(noeud);
+                listOffers.Add(offer);
             }
 
             // ===========================
@@ -335,22 +335,22 @@ namespace Pelnerex.Activities
         public override bool OnPrepareOptionsMenu(IMenu menu)
         {
             var mapMenu = menu.FindItem(Resource.Id.storeDetailMenu_Map);
-            var OfferMenu = menu.FindItem(Resource.Id.storeDetailMenu_Offers);
-            var Call1Menu = menu.FindItem(Resource.Id.storeDetailMenu_Call1);
-            var Call2Menu = menu.FindItem(Resource.Id.storeDetailMenu_Call2);
+            var offerMenu = menu.FindItem(Resource.Id.storeDetailMenu_Offers);
+            var call1Menu = menu.FindItem(Resource.Id.storeDetailMenu_Call1);
+            var call2Menu = menu.FindItem(Resource.Id.storeDetailMenu_Call2);
             var mailMenu = menu.FindItem(Resource.Id.storeDetailMenu_Mail);
 
             if (listOffers == null)
             {
-                OfferMenu.SetVisible(false);
+                offerMenu.SetVisible(false);
             }
             else if (listOffers.Count < 1)
             {
-                OfferMenu.SetVisible(false);
+                offerMenu.SetVisible(false);
             }
             else if (listArticles.Count == 1)
             {
-                OfferMenu.SetTitle(I18N.Current["StoreDetail.SeeOffer"]);
+                offerMenu.SetTitle(I18N.Current["StoreDetail.SeeOffer"]);
             }
 
             if (societe != null)
@@ -372,28 +372,28 @@ namespace Pelnerex.Activities
                 // Téléphone pro
                 if (string.IsNullOrWhiteSpace(societe.coord.tel))
                 {
-                    Call1Menu.SetVisible(false);
+                    call1Menu.SetVisible(false);
                 }
                 else
                 {
-                    Call1Menu.SetTitle(I18N.Current.Translate("StoreDetail.Call", societe.coord.tel));
+                    call1Menu.SetTitle(I18N.Current.Translate("StoreDetail.Call", societe.coord.tel));
                 }
 
                 // Téléphone pro 2
                 if (string.IsNullOrWhiteSpace(societe.coord.mobile))
                 {
-                    Call2Menu.SetVisible(false);
+                    call2Menu.SetVisible(false);
                 }
                 else
                 {
                     // On n'affiche pas le second numéro si les deux numéros sont identiques
                     if (!string.IsNullOrWhiteSpace(societe.coord.tel) && societe.coord.tel.Equals(societe.coord.mobile))
                     {
-                        Call2Menu.SetVisible(false);
+                        call2Menu.SetVisible(false);
                     }
                     else
                     {
-                        Call2Menu.SetTitle(I18N.Current.Translate("StoreDetail.Call", societe.coord.mobile));
+                        call2Menu.SetTitle(I18N.Current.Translate("StoreDetail.Call", societe.coord.mobile));
                     }
                 }
 

@@ -131,9 +131,9 @@ namespace Pelnerex.Adapters
 
         public override void OnViewRecycled(Java.Lang.Object holder)
         {
-            ViewHolder h = holder as ViewHolder;
-            Glide.Clear(h.Media);
-            base.OnViewRecycled(h);
+            ViewHolder viewHolder = holder as ViewHolder;
+            Glide.Clear(viewHolder.Media);
+            base.OnViewRecycled(viewHolder);
         }
 
         public class ViewHolder : RecyclerView.ViewHolder

@@ -28,10 +28,10 @@ namespace Pelnerex.Adapters
         
         public void OnLoaded(ImageView imageView, Drawable loadedBitmap, string url, bool loadedFromCache)
         {
-            ScaleAnimation fadeImage = new ScaleAnimation(0, 1, 0, 1, Dimension.RelativeToSelf, 0.5f, Dimension.RelativeToSelf, 0.5f);
-            fadeImage.Duration = 300;
-            fadeImage.Interpolator = new OvershootInterpolator();
-            imageView.StartAnimation(fadeImage);
+            ScaleAnimation animation = new ScaleAnimation(0, 1, 0, 1, Dimension.RelativeToSelf, 0.5f, Dimension.RelativeToSelf, 0.5f);
+            animation.Duration = 300;
+            animation.Interpolator = new OvershootInterpolator();
+            imageView.StartAnimation(animation);
         }
 
         public bool isVisible = true;

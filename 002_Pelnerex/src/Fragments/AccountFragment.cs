@@ -27,8 +27,8 @@ namespace Pelnerex.Fragments
 
         public void OnItemClick(object sender, int position)
         {
-            Type activity = position == 0 ? typeof(BenefitActivity) : typeof(MyCardActivity);
-            StartActivity(new Intent(Activity, activity));
+            Type activityType = position == 0 ? typeof(BenefitActivity) : typeof(MyCardActivity);
+            StartActivity(new Intent(Activity, activityType));
         }
     }
 }

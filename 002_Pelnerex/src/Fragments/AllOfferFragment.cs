@@ -45,19 +45,19 @@ namespace Pelnerex.Fragments
 
         public static AllOfferFragment newInstance()
         {
-            var offerFragment = new AllOfferFragment();
-            offerFragment.lstTypesArticles = new List<DBSqlite.TypeArticle>();
-            offerFragment.lstTypesArticles.Clear();
-            offerFragment.lstTypesArticles.Add(DBSqlite.TypeArticle.PITCH);
-            offerFragment.lstTypesArticles.Add(DBSqlite.TypeArticle.RENTAL_STAY);
+            var fragment = new AllOfferFragment();
+            fragment.lstTypesArticles = new List<DBSqlite.TypeArticle>();
+            fragment.lstTypesArticles.Clear();
+            fragment.lstTypesArticles.Add(DBSqlite.TypeArticle.PITCH);
+            fragment.lstTypesArticles.Add(DBSqlite.TypeArticle.RENTAL_STAY);
             try
             {
-                offerFragment.db = AppsCydeLia.Db.DBSqlite.GetInstance();
+                fragment.db = AppsCydeLia.Db.DBSqlite.GetInstance();
             }
             catch (Exception)
             {
             }
-            return offerFragment;
+            return fragment;
         }
 
         public List<OfferViewModel> loadViewModel(string search = null)
@@ -68,11 +68,11 @@ namespace Pelnerex.Fragments
 
         private void populateListOffers()
         {
-            for (int i = listOffers.Count, j = 0; j < i; ++j)
-                switch (listOffers[j].Type)
+            for (int count = listOffers.Count, i = 0; i < count; ++i)
+                switch (listOffers[i].Type)
                 {
-                    case (int) DBSqlite.TypeArticle.PITCH:      listOffers[j].Picto = Resource.Drawable.campsite_offer;         break;
-                    case (int) DBSqlite.TypeArticle.RENTAL_STAY:listOffers[j].Picto = Resource.Drawable.meuble_offer;           break;
+                    case (int) DBSqlite.TypeArticle.PITCH:      listOffers[i].Picto = Resource.Drawable.campsite_offer;         break;
+                    case (int) DBSqlite.TypeArticle.RENTAL_STAY:listOffers[i].Picto = Resource.Drawable.meuble_offer;           break;
                 }
         }
 
@@ -237,17 +237,17 @@ namespace Pelnerex.Fragments
             }
         }
 
-        private bool areEquals(OfferViewModel list1, OfferViewModel list2)
+        private bool areEquals(OfferViewModel offer1, OfferViewModel offer2)
         {
-            if (list1.Id        != list2.Id      )   return false;
-            if (list1.Picto     != list2.Picto   )   return false;
-            if (list1.Store     != list2.Store   )   return false;
-            if (list1.Summary   != list2.Summary )   return false;
-            if (list1.Text      != list2.Text    )   return false;
-            if (list1.Title     != list2.Title   )   return false;
-            if (list1.Type      != list2.Type    )   return false;
-            if (list1.UriMedia  != list2.UriMedia)   return false;
-            if (list1.bToRead   != list2.bToRead)    return false;
+            if (offer1.Id        != offer2.Id      )   return false;
+            if (offer1.Picto     != offer2.Picto   )   return false;
+            if (offer1.Store     != offer2.Store   )   return false;
+            if (offer1.Summary   != offer2.Summary )   return false;
+            if (offer1.Text      != offer2.Text    )   return false;
+            if (offer1.Title     != offer2.Title   )   return false;
+            if (offer1.Type      != offer2.Type    )   return false;
+            if (offer1.UriMedia  != offer2.UriMedia)   return false;
+            if (offer1.bToRead   != offer2.bToRead)    return false;
             return true;
         }
 
@@ -316,10 +316,9 @@ namespace Pelnerex.Fragments
         public override void OnPrepareOptionsMenu(IMenu menu)
         {
             var mainActivity = this.Activity as Pelnerex.Activities.MainActivity;
-            bool bEncore = !mainActivity.drawerLayout.IsDrawerVisible(mainActivity.drawerListView) && this.adapter != null;
+            bool visible = !mainActivity.drawerLayout.IsDrawerVisible(mainActivity.drawerListView) && this.adapter != null;
             for (int i = 0; i < menu.Size(); ++i)
-                menu.GetItem(i).SetVisible(bEncore);
-            return;
+                menu.GetItem(i).SetVisible(visible);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)

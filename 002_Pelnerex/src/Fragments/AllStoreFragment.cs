@@ -50,7 +50,7 @@ namespace Pelnerex.Fragments
 
         public static AllStoreFragment newInstance() //On renvoie une instance de ce fragment avec les types d'article de vente et de location et les informations de la base de données
         {
-            var fragment = new AllStoreFragment { };
+            var fragment = new AllStoreFragment();
             fragment.lstTypesArticles = new List<TypeArticle>();
             fragment.lstTypesArticles.Clear();
             fragment.lstTypesArticles.Add(TypeArticle.Vente);

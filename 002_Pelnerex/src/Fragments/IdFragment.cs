@@ -52,16 +52,16 @@ namespace Pelnerex.Fragments
 
         private void ShowAbortAlert(string title, string message, string button)
         {
-            var AlertConnection = new Android.App.AlertDialog.Builder(Activity, Resource.Style.AppsAIS);
+            var builder = new Android.App.AlertDialog.Builder(Activity, Resource.Style.AppsAIS);
 
-            AlertConnection.SetTitle(title);
-            AlertConnection.SetMessage(message);
-            AlertConnection.SetPositiveButton(button, (s, v) =>
+            builder.SetTitle(title);
+            builder.SetMessage(message);
+            builder.SetPositiveButton(button, (s, v) =>
             {
                 Activity.Finish();
             });
 
-            AlertConnection.Show();
+            builder.Show();
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

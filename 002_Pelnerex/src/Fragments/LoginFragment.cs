@@ -26,9 +26,9 @@ namespace Pelnerex.Fragments
         Android.Support.Design.Widget.TextInputLayout inputLayoutPassword;
         Android.Support.Design.Widget.TextInputLayout textInputLayout;
         CheckBox remember;
-        Button btnSignUp;
+        Button btnLogin;
         Button btnRegistration;
-        Button btnMdpForget;
+        Button btnLostPassword;
         DBSqlite db;
         Parametres parameters;
         Android.Support.Design.Widget.Snackbar snack;
@@ -89,14 +89,14 @@ namespace Pelnerex.Fragments
             txtOr.Text = I18NPortable.I18N.Current["MyAccount.Or"];
             txtOr.Visibility = ViewStates.Gone;
 
-            btnSignUp = v.FindViewById<Button>(Pelnerex.Resource.Id.btnLogin);
-            btnSignUp.Text = I18NPortable.I18N.Current["MyAccount.LoginButton"];
+            btnLogin = v.FindViewById<Button>(Pelnerex.Resource.Id.btnLogin);
+            btnLogin.Text = I18NPortable.I18N.Current["MyAccount.LoginButton"];
             btnRegistration = v.FindViewById<Button>(Pelnerex.Resource.Id.btnRegistration);
             btnRegistration.Visibility = ViewStates.Gone;
-            btnMdpForget = v.FindViewById<Button>(Pelnerex.Resource.Id.btnLostPassword);
-            btnMdpForget.Text = I18NPortable.I18N.Current["MyAccount.LostPassword"];
+            btnLostPassword = v.FindViewById<Button>(Pelnerex.Resource.Id.btnLostPassword);
+            btnLostPassword.Text = I18NPortable.I18N.Current["MyAccount.LostPassword"];
 
-            btnMdpForget.Click += (a, b) =>
+            btnLostPassword.Click += (sender, e) =>
             {
                 inputLayoutLogin.ErrorEnabled = false;
                 inputLayoutPassword.ErrorEnabled = false;
@@ -180,7 +180,7 @@ namespace Pelnerex.Fragments
                 builder.Show();
             };
 
-            btnSignUp.Click += (a, b) =>
+            btnLogin.Click += (sender, e) =>
             {
                 submitForm();
             };

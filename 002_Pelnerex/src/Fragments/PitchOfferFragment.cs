@@ -227,13 +227,13 @@ namespace Pelnerex.Fragments {
 		}
 
 		public override void OnPrepareOptionsMenu(IMenu menu) {
-			bool b = false;
+			bool visible = false;
 
 			MainActivity act = Activity as MainActivity;
-			b = !act.drawerLayout.IsDrawerVisible(act.drawerListView) && adapter != null;
+			visible = !act.drawerLayout.IsDrawerVisible(act.drawerListView) && adapter != null;
 
 			for(int i = 0; i < menu.Size(); i++) {
-				menu.GetItem(i).SetVisible(b);
+				menu.GetItem(i).SetVisible(visible);
 			}
 		}
 
@@ -241,22 +241,21 @@ namespace Pelnerex.Fragments {
 			switch(item.ItemId) {
 				case Resource.Id.action_maps:
 
-					var map_activity = new Intent(Activity, typeof(MapActivity));
+					var intent = new Intent(Activity, typeof(MapActivity));
 					DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(List<DBSqlite.TypeArticle>));
 
 					using(MemoryStream stream = new MemoryStream()) {
 						bool bSearchViewCanBeUsed = (searchView != null && searchView.Query.Length >= 3);
 
 						ser.WriteObject(stream, lstTypesArticles);
-						map_activity.PutExtra("ListeTypeArticle", System.Text.Encoding.Default.GetString(stream.ToArray()));
-						map_activity.PutExtra("Type", "Offer");
-						map_activity.PutExtra("Search", (bSearchViewCanBeUsed) ? searchView.Query : null);
+						intent.PutExtra("ListeTypeArticle", System.Text.Encoding.Default.GetString(stream.ToArray()));
+						intent.PutExtra("Type", "Offer");
+						intent.PutExtra("Search", (bSearchViewCanBeUsed) ? searchView.Query : null);
 					}
-					StartActivity(map_activity);
+					StartActivity(intent);
 					break;
 				case Resource.Id.action_filters:
-					Intent filter_activity = new Intent(Activity, typeof(FilterOfferActivity));
-					StartActivity(filter_activity);
+					StartActivity(new Intent(Activity, typeof(FilterOfferActivity)));
 					break;
 			}
 

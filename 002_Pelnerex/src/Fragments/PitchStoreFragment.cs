@@ -50,7 +50,7 @@ namespace Pelnerex.Fragments
 
         public static PitchStoreFragment newInstance() //On renvoie une instance de ce fragment avec les types d'article de vente et les informations de la base de données
         {
-            var fragment = new PitchStoreFragment { };
+            var fragment = new PitchStoreFragment();
             fragment.lstTypesArticles = new List<TypeArticle>();
             fragment.lstTypesArticles.Clear();
             fragment.lstTypesArticles.Add(TypeArticle.Vente);

@@ -245,11 +245,11 @@ namespace Pelnerex.Fragments
 
         public void RebuildList()
         {
-            var currentSearch = false;
+            var bSearchViewCanBeUsed = false;
             if (searchView != null && searchView.Query.Length >= 3)
-                currentSearch = true;
+                bSearchViewCanBeUsed = true;
 
-            listStays = loadViewModel(currentSearch ? searchView.Query : null);
+            listStays = loadViewModel(bSearchViewCanBeUsed ? searchView.Query : null);
             populateListOffers();
 
             if (adapter != null && !areEquals(adapter.GetListOffers(), listStays))
@@ -383,14 +383,14 @@ namespace Pelnerex.Fragments
                     DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(List<DBSqlite.TypeArticle>));
                     using (var ms = new MemoryStream())
                     {
-                        var currentSearch = false;
+                        var bSearchViewCanBeUsed = false;
                         if (searchView != null && searchView.Query.Length >= 3)
-                            currentSearch = true;
+                            bSearchViewCanBeUsed = true;
 
                         js.WriteObject(ms, lstTypesArticles);
                         intent.PutExtra("ListeTypeArticle", Encoding.Default.GetString(ms.ToArray()));
                         intent.PutExtra("Type", "Offer");
-                        intent.PutExtra("Search", currentSearch ? searchView.Query : null);
+                        intent.PutExtra("Search", bSearchViewCanBeUsed ? searchView.Query : null);
                     }
                     StartActivity(intent);
                     break;

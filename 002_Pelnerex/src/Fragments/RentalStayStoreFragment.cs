@@ -50,7 +50,7 @@ namespace Pelnerex.Fragments
 
         public static RentalStayStoreFragment newInstance() //On renvoie une instance de ce fragment avec les types d'article de location et les informations de la base de données
         {
-            var fragment = new RentalStayStoreFragment { };
+            var fragment = new RentalStayStoreFragment();
             fragment.lstTypesArticles = new List<TypeArticle>();
             fragment.lstTypesArticles.Clear();
             fragment.lstTypesArticles.Add(TypeArticle.HebergementLocation);
