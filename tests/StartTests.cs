@@ -52,7 +52,7 @@ namespace Tests
             Assert.Contains(NoNetwork, screen);
             Assert.Contains("activity: MainActivity", Run("dialog positive"));
             screen = Start(online: false, slideshow: true);
-            Assert.Contains("activity: MainActivity", screen);
+            Assert.Contains("activity: StartActivity", screen);
             Assert.Contains(NoNetwork, screen);
             Assert.Contains("title=\"Offerte\" count=\"0\"", Run("dialog positive"));
             StopServer();

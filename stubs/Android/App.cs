@@ -97,6 +97,7 @@ namespace Android.App
             a.SetState(0);
             a.OnDestroy();
             Stack.Remove(a);
+            Dialogs.RemoveAll(d => d.Context == a);
         }
 
         internal static void BuildMenu(Activity a)
@@ -171,7 +172,8 @@ namespace Android.App
         public View FindViewById(int id) { return ContentRoot.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return (T)FindViewById(id); }
 
-        public void Finish() { ActivityThread.Finish(this); }
+        public bool IsFinishing { get; private set; }
+        public void Finish() { IsFinishing = true; ActivityThread.Finish(this); }
         public override void StartActivity(Intent intent) { ActivityThread.Start(intent); }
 
         public void InvalidateOptionsMenu()

@@ -79,6 +79,8 @@ namespace Pelnerex.Activities
             protected override void OnPostExecute(Java.Lang.Object result)
             {
                 base.OnPostExecute(result);
+                if (activity.IsFinishing) //the user left the screen while loading
+                    return;
                 activity.progressBar.Visibility = ViewStates.Gone;
 
                 if ((int)result == -1) //error while loading server's data

@@ -71,8 +71,9 @@ namespace Pelnerex.Activities
                     Builder builder = new Builder(this, Resource.Style.AppTheme_Dialog_Alert);
                     builder.SetTitle(I18N.Current["StartNoNetwork.Title"]);
                     builder.SetMessage(I18N.Current["StartNoNetwork.Text"]);
-                    builder.SetPositiveButton(I18N.Current["StartNoNetwork.Button"], (s, v) => {});
+                    builder.SetPositiveButton(I18N.Current["StartNoNetwork.Button"], (s, v) => { StartActivity(intent); Finish(); });
                     builder.Show();
+                    return;
                 }
             }
             else

@@ -403,6 +403,14 @@ namespace Pelnerex.Activities
                     mailMenu.SetVisible(false);
                 }
             }
+            else
+            {
+                // Société pas encore chargée ou absente
+                mapMenu.SetVisible(false);
+                call1Menu.SetVisible(false);
+                call2Menu.SetVisible(false);
+                mailMenu.SetVisible(false);
+            }
 
             return base.OnPrepareOptionsMenu(menu);
         }

@@ -33,6 +33,8 @@ namespace Pelnerex.Adapters
 
             viewHolder.Name.Text = item.enseigne;
             viewHolder.Icon.SetSvg(context, Resource.Raw.left_arrow, context.Resources.GetString(Resource.String.black), null, true);
+            viewHolder.Picto.Visibility = ViewStates.Visible;
+            viewHolder.Balance.Visibility = ViewStates.Visible;
             if (item.application.Contains("SFFid") || item.application.Contains("Cadea"))
             {
                 viewHolder.Picto.SetSvg(context, Resource.Raw.icomoon_identite, null, null, true);

@@ -39,9 +39,10 @@ namespace Pelnerex.Adapters
             var viewHolder = holder as ViewHolder;
             viewHolder.Check.Tag = position;
             viewHolder.FilterName.Text = listCategories[position].Name;
+            viewHolder.Check.CheckedChange -= viewHolder.CheckedChange;
             viewHolder.Check.Checked = listCategories[position].IsSelected;
 
-            viewHolder.Check.CheckedChange += (sender, e) =>
+            viewHolder.Check.CheckedChange += viewHolder.CheckedChange = (sender, e) =>
             {
                 listCategories[(int)viewHolder.Check.Tag].IsSelected = e.IsChecked;
 
@@ -111,6 +112,7 @@ namespace Pelnerex.Adapters
         {
             public CheckBox Check { get; private set; }
             public TextView FilterName { get; private set; }
+            public EventHandler<CompoundButton.CheckedChangeEventArgs> CheckedChange { get; set; }
 
             public ViewHolder(View view, Action<int> listener) : base(view)
             {

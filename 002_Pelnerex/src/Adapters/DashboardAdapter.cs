@@ -40,6 +40,7 @@ namespace Pelnerex.Adapters
             if (item.IsCounterVisible)
             {
                 viewHolder.Count.Text = item.Count;
+                viewHolder.Count.Visibility = ViewStates.Visible;
             } else
             {
                 viewHolder.Count.Visibility = ViewStates.Gone;

@@ -99,6 +99,7 @@ namespace Pelnerex.Adapters
             {
                 viewHolder.Address2.Visibility = ViewStates.Visible;
                 viewHolder.Address2.Text = storeViewModel.Address2.Replace("\\", "");
+                viewHolder.Address1.SetPadding(viewHolder.Address1.PaddingLeft, 0, viewHolder.Address1.PaddingRight, viewHolder.Address1.PaddingBottom);
             }
 
             ColorMatrix matrix = new ColorMatrix();

@@ -30,6 +30,7 @@ namespace Pelnerex.Adapters
         {
             public CheckBox Check { get; private set; }
             public TextView FilterName { get; private set; }
+            public EventHandler<CompoundButton.CheckedChangeEventArgs> CheckedChange { get; set; }
 
             public ViewHolder(View view, Action<int> listener) : base(view)
             {
@@ -86,9 +87,10 @@ namespace Pelnerex.Adapters
             // Get element from your dataset at this position and replace the contents of the view with that element
             vh.Check.Tag = position;
             vh.FilterName.Text = listUniverses[position].Name;
+            vh.Check.CheckedChange -= vh.CheckedChange;
             vh.Check.Checked = listUniverses[position].IsSelected;
 
-            vh.Check.CheckedChange += (sender, e) =>
+            vh.Check.CheckedChange += vh.CheckedChange = (sender, e) =>
             {
                 listUniverses[(int)vh.Check.Tag].IsSelected = e.IsChecked;
                 universeFragment.RebuildListCategories(listUniverses[(int)vh.Check.Tag].Id, e.IsChecked);

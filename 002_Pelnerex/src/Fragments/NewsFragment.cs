@@ -291,6 +291,7 @@ namespace Pelnerex.Fragments
 		private class AsyncHttpTask : AsyncTask
 		{
 			private NewsFragment newsFrag;
+			private List<OfferViewModel> listNews;
 
 			public AsyncHttpTask(NewsFragment newsFrag)
 			{
@@ -304,14 +305,15 @@ namespace Pelnerex.Fragments
 
 			protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
 			{
-				newsFrag.listNews = newsFrag.loadViewModel();
-				newsFrag.populateListNews();
+				listNews = newsFrag.loadViewModel();
 				return null;
 			}
 
 			protected override void OnPostExecute(Java.Lang.Object result)
 			{
 				base.OnPostExecute(result);
+				newsFrag.listNews = listNews;
+				newsFrag.populateListNews();
 				newsFrag.progressBar.Visibility = ViewStates.Gone;
 				newsFrag.SetAdapter();
 			}
